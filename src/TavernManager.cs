@@ -1,0 +1,215 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using GGJ19.Home.Customer;
+using GGJ19.Home.Waiter;
+using UnityEngine;
+
+/// <summary>
+/// Spawns guests, keeps the queue of up to maxQueue, fills each seat and sends finished guests to
+/// the exit.
+/// </summary>
+public class TavernManager : MonoBehaviour {
+
+    public GameObject WaiterPrefab;
+    public List<GameObject> CustomerPrefabs;
+    public WaiterBehaviour WaiterReference;
+    public List<Vector3> Seats;
+    const int maxQueue = 8;
+    public List<Vector3> Queue;
+    public List<Vector3> EntrancePoints;
+    public List<Vector3> ExitPoints;
+    public List<GameObject> ListOfPlates;
+    public List<GameObject> Dishes;
+    bool setup;
+    public Queue<CustomerBehaviour> CustomerQueue = new Queue<CustomerBehaviour>();
+
+
+    public float NewCustomerSpawnTimer = 5f;
+    float spawnTimer;
+    
+    public event Action TavernReady;
+
+    public void Setup() {
+        if (setup) {
+            return;
+        }
+
+        // The handler is hooked up before TavernReady fires, so listeners see a fully wired
+        // waiter.
+        WaiterReference = Instantiate(WaiterPrefab).GetComponent<WaiterBehaviour>();
+        WaiterReference.EventServePlate -= PlateServed;
+        WaiterReference.EventServePlate += PlateServed;
+        if (TavernReady != null) {
+            TavernReady();
+        }
+        setup = true;
+    }
+
+    public void StartGame() {
+        spawnTimer = 0f;
+        // A fresh list each session; FillSeat grows it by seat index.
+        WaiterReference.SeatedCustomer = new List<CustomerBehaviour>();
+        for (int i = 0; i < Seats.Count; i++) {
+            StartCoroutine(FillSeat(i));
+        }
+    }
+
+    public void ResetGame() {
+        while (CustomerQueue.Count > 0) {
+            CustomerBehaviour destCur = CustomerQueue.Dequeue();
+            Destroy(destCur.gameObject);
+        }
+
+        for (int i = 0; i < WaiterReference.SeatedCustomer.Count; i++) {
+            if (WaiterReference.SeatedCustomer[i] != null) {
+                Destroy(WaiterReference.SeatedCustomer[i].gameObject);
+                WaiterReference.SeatedCustomer[i] = null;
+            }
+        }
+
+        for (int i = 0; i < ListOfPlates.Count; i++) {
+            if (ListOfPlates[i].transform.childCount > 0) {
+                Destroy(ListOfPlates[i].transform.GetChild(0).gameObject);
+            }
+        }
+    }
+
+    public void NewCustomer() {
+        if (!GGJ19.Home.Management.GameManager.IsRunning) {
+            return;
+        }
+
+        // A full queue drops this spawn, since only maxQueue Queue slots exist.
+        if (CustomerQueue.Count >= maxQueue) {
+            return;
+        }
+        // prefab is always null here, so a new guest is always spawned.
+        CustomerBehaviour prefab = null;
+
+        if (prefab == null) {
+            prefab = Instantiate(CustomerPrefabs[UnityEngine.Random.Range(0, CustomerPrefabs.Count)],
+                EntrancePoints[0], Quaternion.identity).GetComponent<CustomerBehaviour>();
+        }
+
+        CustomerQueue.Enqueue(prefab);
+        int _tmpIndexer = 0;
+        // Every queued guest is re-sent to its slot; only the new arrival walks the entrance path
+        // first.
+        foreach (CustomerBehaviour customer in CustomerQueue) {
+            customer.StopAllCoroutines();
+            List<Vector3> wayPoints = new List<Vector3>();
+            if (customer == prefab) {
+                foreach (Vector3 node in EntrancePoints) {
+                    wayPoints.Add(node);
+                }
+            }
+            wayPoints.Add(Queue[_tmpIndexer]);
+            customer.MoveTo(wayPoints);
+            _tmpIndexer++;
+        }
+    }
+
+    public IEnumerator FillSeat(int index) {
+        if (!GGJ19.Home.Management.GameManager.IsRunning) {
+            yield break;
+        }
+
+        // Makes sure there is at least one guest to dequeue. With 8 or more queued, NewCustomer
+        // adds none, but then the queue is already non-empty.
+        if (CustomerQueue.Count <= 0) {
+            NewCustomer();
+        }
+
+        CustomerBehaviour nextToSeat = CustomerQueue.Dequeue();
+        nextToSeat.StopAllCoroutines();
+        nextToSeat.MoveTo(new List<Vector3>() { Seats[index] });
+        UpdateQueuePositions();
+        // On the first fill the list grows; on refills the seat's slot is replaced.
+        if (WaiterReference.SeatedCustomer.Count <= index) {
+            WaiterReference.SeatedCustomer.Add(nextToSeat);
+        } else {
+            WaiterReference.SeatedCustomer[index] = nextToSeat;
+        }
+        
+        // Events are hooked only after arrival, so a guest walking to a seat still reports seat
+        // -1.
+        yield return new WaitUntil(() => { return nextToSeat.transform.position == Seats[index]; });
+        StartCoroutine(nextToSeat.LookInDirection(Vector3.right));
+        nextToSeat.Status = CustomerState.Bar;
+        nextToSeat.SeatNumber = index;
+        nextToSeat.EventGotServed -= CustomerServed;
+        nextToSeat.EventGotServed += CustomerServed;
+    }
+
+    void CustomerServed(int seat) {
+        if (!GGJ19.Home.Management.GameManager.IsRunning) {
+            return;
+        }
+
+        CustomerBehaviour destroyCustomer = null;
+
+        // Seat -1 means a queued guest lost patience. The oldest queued guest is removed, which
+        // may not be the one that raised the event.
+        if (seat == -1) {
+            destroyCustomer = CustomerQueue.Dequeue();
+            UpdateQueuePositions();
+
+        } else {
+            destroyCustomer = WaiterReference.SeatedCustomer[seat];
+        }
+        // Removing before adding keeps DestroyCustomer subscribed only once; the guest is
+        // destroyed after reaching the last exit point.
+        destroyCustomer.EventMovementDone -= destroyCustomer.DestroyCustomer;
+        destroyCustomer.EventMovementDone += destroyCustomer.DestroyCustomer;
+        destroyCustomer.MoveTo(ExitPoints);
+
+        if (seat != -1) {
+            if (ListOfPlates[seat].transform.childCount > 0) {
+                Destroy(ListOfPlates[seat].transform.GetChild(0).gameObject);
+            }
+            WaiterReference.SeatedCustomer[seat] = null;
+            StartCoroutine(FillSeat(seat));
+        }
+
+
+    }
+    void PlateServed(int position, int type) {
+        if (!GGJ19.Home.Management.GameManager.IsRunning) {
+            return;
+        }
+
+        // The plate's index matches the seat, and type is the Nationality value of the dish.
+        GameObject food = Instantiate(Dishes[type], ListOfPlates[position].transform);
+        food.transform.localPosition = Vector3.zero;
+    }
+
+    void UpdateQueuePositions() {
+        if (!GGJ19.Home.Management.GameManager.IsRunning) {
+            return;
+        }
+
+        int _tmpIndexer = 0;
+        foreach (CustomerBehaviour customer in CustomerQueue) {
+            customer.StopAllCoroutines();
+            customer.MoveTo(new List<Vector3>() {
+                Queue[_tmpIndexer]
+            });
+            _tmpIndexer++;
+        }
+    }
+
+    private void Update() {
+        if (!GGJ19.Home.Management.GameManager.IsRunning) {
+            return;
+        }
+
+        // Subtracting instead of zeroing keeps extra time, so the spawn rate stays steady when
+        // frames are long.
+        spawnTimer += Time.deltaTime;
+        if (spawnTimer >= NewCustomerSpawnTimer) {
+            NewCustomer();
+            spawnTimer -= NewCustomerSpawnTimer;
+        }
+    }
+}
