@@ -92,6 +92,7 @@ public class TavernManager : MonoBehaviour {
                 EntrancePoints[0], Quaternion.identity).GetComponent<CustomerBehaviour>();
         }
 
+        prefab.EventGotServed += CustomerServed;
         CustomerQueue.Enqueue(prefab);
         int _tmpIndexer = 0;
         // Every queued guest is re-sent to its slot; only the new arrival walks the entrance path
@@ -132,8 +133,8 @@ public class TavernManager : MonoBehaviour {
             WaiterReference.SeatedCustomer[index] = nextToSeat;
         }
         
-        // Events are hooked only after arrival, so a guest walking to a seat still reports seat
-        // -1.
+        // The seat number is set only after arrival, so a guest walking to a seat still reports
+        // seat -1.
         yield return new WaitUntil(() => { return nextToSeat.transform.position == Seats[index]; });
         StartCoroutine(nextToSeat.LookInDirection(Vector3.right));
         nextToSeat.Status = CustomerState.Bar;

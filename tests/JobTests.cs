@@ -227,6 +227,23 @@ public class JobTests : IDisposable {
     }
 
     [Fact]
+    public void AQueuedGuestOutOfPatienceLeavesTheQueue() {
+        SetPatience(100f);
+        tavern.Press(KeyCode.Space);
+        tavern.Wait(1f);
+        SetPatience(10f);
+        tavern.Wait(23.5f);
+        CustomerBehaviour[] queued = tavern.Manager.CustomerQueue.ToArray();
+        Assert.Equal(4, queued.Length);
+        Assert.True(WaitFor(() => !tavern.Manager.CustomerQueue.Contains(queued[0]), 1f));
+        Assert.Equal(queued.Skip(1), tavern.Manager.CustomerQueue.Take(3));
+        Assert.Equal(CustomerState.Angry, queued[0].Status);
+        Assert.True(WaitFor(() => queued[1].transform.position == tavern.Manager.Queue[0], 1f));
+        Assert.True(WaitFor(() => !queued[0], 8f));
+        Assert.True(queued[0].transform.position == tavern.Manager.ExitPoints[1]);
+    }
+
+    [Fact]
     public void AServedGuestLeavesThroughTheExitAfterItsReaction() {
         StartAndSeat();
         CustomerBehaviour pleased = Seat(0);
