@@ -94,6 +94,7 @@ public class Tavern {
 
         GameObject panel = Place("final panel", Vector3.zero);
         tavern.FinalPanel = gameManager.finalDisplay = panel.AddComponent<CanvasGroup>();
+        tavern.FinalPanel.alpha = 0f;
         tavern.FinalScore = gameManager.finalScore = Child("final score", panel, Vector3.zero).AddComponent<Text>();
         tavern.TimeText = gameManager.timeText = Place("time", Vector3.zero).AddComponent<Text>();
         GameObject score = Place("score", Vector3.zero);
@@ -158,6 +159,12 @@ public class Tavern {
         }
     }
 
+    /// <summary>The dish on the waiter's tray, or "empty".</summary>
+    public string Tray() {
+        Transform tray = Waiter.ServingTray.transform;
+        return tray.childCount > 0 ? tray.GetChild(0).gameObject.name.Replace(" (Clone)", "") : "empty";
+    }
+
     /// <summary>What a player sees: the texts, the final panel, the waiter and its tray, the seats and the queue.</summary>
     public string Screen() {
         var screen = new StringBuilder();
@@ -165,8 +172,7 @@ public class Tavern {
         if (FinalPanel.alpha > 0f) {
             screen.AppendLine("FINAL SCORE " + FinalScore.text);
         }
-        Transform tray = Waiter.ServingTray.transform;
-        screen.AppendLine("waiter at seat " + (Waiter.Position + 1) + ", tray: " + (tray.childCount > 0 ? tray.GetChild(0).gameObject.name.Replace(" (Clone)", "") : "empty"));
+        screen.AppendLine("waiter at seat " + (Waiter.Position + 1) + ", tray: " + Tray());
         for (int i = 0; i < Manager.Seats.Count; i++) {
             CustomerBehaviour guest = i < Waiter.SeatedCustomer.Count ? Waiter.SeatedCustomer[i] : null;
             screen.AppendLine("seat " + (i + 1) + ": " + (guest == null ? "empty" : guest.Nationality + " " + guest.Status));

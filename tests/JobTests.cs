@@ -20,10 +20,6 @@ public class JobTests : IDisposable {
         return tavern.Waiter.SeatedCustomer[index];
     }
 
-    string Tray() {
-        return tavern.Waiter.ServingTray.transform.GetChild(0).gameObject.name;
-    }
-
     void StartAndSeat() {
         tavern.Press(KeyCode.Space);
         tavern.Wait(6.5f);
@@ -33,7 +29,7 @@ public class JobTests : IDisposable {
         while (tavern.Waiter.Position != seat) {
             tavern.Press(KeyCode.RightArrow);
         }
-        while (Tray() != dish + " (Clone)") {
+        while (tavern.Tray() != dish.ToString()) {
             tavern.Press(KeyCode.LeftControl);
         }
         tavern.Press(KeyCode.Space);
@@ -125,10 +121,10 @@ public class JobTests : IDisposable {
     [Fact]
     public void CtrlCyclesTheDishOnTheTray() {
         tavern.Wait(Tavern.Frame);
-        Assert.Equal("Germany (Clone)", Tray());
+        Assert.Equal("Germany", tavern.Tray());
         foreach (string dish in new[] { "Greece", "Pakistan", "Sweden", "Germany" }) {
             tavern.Press(KeyCode.LeftControl);
-            Assert.Equal(dish + " (Clone)", Tray());
+            Assert.Equal(dish, tavern.Tray());
             Assert.Equal(1, tavern.Waiter.ServingTray.transform.childCount);
         }
     }

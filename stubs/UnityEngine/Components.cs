@@ -27,10 +27,8 @@ namespace UnityEngine {
 
     public class AudioSource : Component {
         public AudioClip clip;
-        public bool isPlaying;
 
         public void Play() {
-            isPlaying = true;
         }
     }
 
