@@ -162,7 +162,7 @@ public class Tavern {
     /// <summary>The dish on the waiter's tray, or "empty".</summary>
     public string Tray() {
         Transform tray = Waiter.ServingTray.transform;
-        return tray.childCount > 0 ? tray.GetChild(0).gameObject.name.Replace(" (Clone)", "") : "empty";
+        return tray.childCount > 0 ? tray.GetChild(0).gameObject.name.Replace("(Clone)", "") : "empty";
     }
 
     /// <summary>What a player sees: the texts, the final panel, the waiter and its tray, the seats and the queue.</summary>

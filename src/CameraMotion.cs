@@ -16,7 +16,7 @@ public class CameraMotion : MonoBehaviour
     public void Setup() {
         // Relies on the spawned waiter's instance name; if the name differs, Player stays null and
         // Update throws.
-        Player = GameObject.Find("waiter (Clone)");
+        Player = GameObject.Find("waiter(Clone)");
         Debug.Log("Camera:" + transform.position);
         offset = new Vector3(20f, 25.5f, 10f);
         setup = true;

@@ -137,8 +137,8 @@ public class JobTests : IDisposable {
         Assert.Equal(CustomerState.Happy, pleased.Status);
         Assert.Equal(1, ScoreManager.satisfactionLevel);
         Assert.Equal(new[] { "germ", "greeki", "paki", "sweedy" }[(int)pleased.Nationality], tavern.Waiter.soundzz.clip.name);
-        Assert.True(GameObject.Find("hearts (Clone)").GetComponent<ParticleSystem>().isPlaying);
-        Assert.Equal(pleased.Nationality + " (Clone)", tavern.Manager.ListOfPlates[0].transform.GetChild(0).gameObject.name);
+        Assert.True(GameObject.Find("hearts(Clone)").GetComponent<ParticleSystem>().isPlaying);
+        Assert.Equal(pleased.Nationality + "(Clone)", tavern.Manager.ListOfPlates[0].transform.GetChild(0).gameObject.name);
 
         CustomerBehaviour angered = Seat(1);
         Nationality wrong = (Nationality)(((int)angered.Nationality + 1) % 4);
@@ -147,7 +147,7 @@ public class JobTests : IDisposable {
         Assert.Equal(1, ScoreManager.dissatisfactionLevel);
         Assert.Equal("failzz", tavern.Waiter.soundzz.clip.name);
         Assert.Equal(1, angered.AngrySpawner.transform.childCount);
-        Assert.Equal(wrong + " (Clone)", tavern.Manager.ListOfPlates[1].transform.GetChild(0).gameObject.name);
+        Assert.Equal(wrong + "(Clone)", tavern.Manager.ListOfPlates[1].transform.GetChild(0).gameObject.name);
     }
 
     [Fact]

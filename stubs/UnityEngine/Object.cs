@@ -44,7 +44,7 @@ namespace UnityEngine {
         static GameObject Copy(GameObject original) {
             var made = new Dictionary<Object, Object>();
             GameObject copy = CopyTree(original, made);
-            copy.name = original.name + " (Clone)";
+            copy.name = original.name + "(Clone)";
             foreach (Object own in made.Values) {
                 for (Type type = own.GetType(); type != null; type = type.BaseType) {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
