@@ -193,6 +193,9 @@ public class JobTests : IDisposable {
             Assert.Equal(i, Seat(i).SeatNumber);
             Assert.True(Seat(i).transform.forward == Vector3.right);
         }
+        Seat(1).transform.Rotate(Vector3.up, 5f);
+        Seat(1).StartCoroutine(Seat(1).LookInDirection(Vector3.right));
+        Assert.True(Seat(1).transform.forward == Vector3.right);
 
         tavern.Wait(4f);
         CustomerBehaviour first = tavern.Manager.CustomerQueue.Peek();

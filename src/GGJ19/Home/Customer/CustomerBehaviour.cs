@@ -160,8 +160,8 @@ namespace GGJ19.Home.Customer {
                     if (transform.forward != direction) {
                         float angle = Vector3.SignedAngle(transform.forward, direction, Vector3.up);
                         // angle / |angle| is the sign of the turn, so the step is RotationSpeed *
-                        // deltaTime in the turn's direction, capped by angle.
-                        transform.Rotate(Vector3.up, Mathf.Min(Time.deltaTime * RotationSpeed * (angle / Mathf.Abs(angle)), angle));
+                        // deltaTime in the turn's direction, capped by |angle|.
+                        transform.Rotate(Vector3.up, Mathf.Min(Time.deltaTime * RotationSpeed, Mathf.Abs(angle)) * (angle / Mathf.Abs(angle)));
                     }
                     yield return new WaitForEndOfFrame();
                 }
@@ -185,7 +185,7 @@ namespace GGJ19.Home.Customer {
             while (transform.forward != direction) {
                 if (transform.forward != direction) {
                     float angle = Vector3.SignedAngle(transform.forward, direction, Vector3.up);
-                    transform.Rotate(Vector3.up, Mathf.Min(Time.deltaTime * RotationSpeed * (angle / Mathf.Abs(angle)), angle));
+                    transform.Rotate(Vector3.up, Mathf.Min(Time.deltaTime * RotationSpeed, Mathf.Abs(angle)) * (angle / Mathf.Abs(angle)));
                 }
                 yield return new WaitForEndOfFrame();
             }
