@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using GGJ19.Home.Customer;
 using GGJ19.Home.Waiter;
 using UnityEngine;
@@ -150,10 +151,13 @@ public class TavernManager : MonoBehaviour {
 
         CustomerBehaviour destroyCustomer = null;
 
-        // Seat -1 means a queued guest lost patience. The oldest queued guest is removed, which
-        // may not be the one that raised the event.
+        // Seat -1 means a queued guest lost patience: the one that turned angry leaves the queue.
         if (seat == -1) {
-            destroyCustomer = CustomerQueue.Dequeue();
+            destroyCustomer = CustomerQueue.FirstOrDefault(c => c.Status == CustomerState.Angry);
+            if (destroyCustomer == null) {
+                return;
+            }
+            CustomerQueue = new Queue<CustomerBehaviour>(CustomerQueue.Where(c => c != destroyCustomer));
             UpdateQueuePositions();
 
         } else {

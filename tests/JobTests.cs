@@ -229,17 +229,17 @@ public class JobTests : IDisposable {
     public void AQueuedGuestOutOfPatienceLeavesTheQueue() {
         SetPatience(100f);
         tavern.Press(KeyCode.Space);
-        tavern.Wait(1f);
+        tavern.Wait(6f);
         SetPatience(10f);
-        tavern.Wait(23.5f);
+        tavern.Wait(23f);
         CustomerBehaviour[] queued = tavern.Manager.CustomerQueue.ToArray();
-        Assert.Equal(4, queued.Length);
-        Assert.True(WaitFor(() => !tavern.Manager.CustomerQueue.Contains(queued[0]), 1f));
-        Assert.Equal(queued.Skip(1), tavern.Manager.CustomerQueue.Take(3));
-        Assert.Equal(CustomerState.Angry, queued[0].Status);
-        Assert.True(WaitFor(() => queued[1].transform.position == tavern.Manager.Queue[0], 1f));
-        Assert.True(WaitFor(() => !queued[0], 8f));
-        Assert.True(queued[0].transform.position == tavern.Manager.ExitPoints[1]);
+        Assert.Equal(5, queued.Length);
+        Assert.True(WaitFor(() => !tavern.Manager.CustomerQueue.Contains(queued[1]), 2f));
+        Assert.Equal(new[] { queued[0] }.Concat(queued.Skip(2)), tavern.Manager.CustomerQueue.Take(4));
+        Assert.Equal(CustomerState.Angry, queued[1].Status);
+        Assert.True(WaitFor(() => queued[2].transform.position == tavern.Manager.Queue[1], 1f));
+        Assert.True(WaitFor(() => !queued[1], 8f));
+        Assert.True(queued[1].transform.position == tavern.Manager.ExitPoints[1]);
     }
 
     [Fact]
