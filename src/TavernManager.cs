@@ -57,6 +57,7 @@ public class TavernManager : MonoBehaviour {
     }
 
     public void ResetGame() {
+        StopAllCoroutines();
         while (CustomerQueue.Count > 0) {
             CustomerBehaviour destCur = CustomerQueue.Dequeue();
             Destroy(destCur.gameObject);
