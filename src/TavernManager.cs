@@ -59,8 +59,8 @@ public class TavernManager : MonoBehaviour {
     public void ResetGame() {
         StopAllCoroutines();
         while (CustomerQueue.Count > 0) {
-            CustomerBehaviour destCur = CustomerQueue.Dequeue();
-            Destroy(destCur.gameObject);
+            CustomerBehaviour customer = CustomerQueue.Dequeue();
+            Destroy(customer.gameObject);
         }
 
         for (int i = 0; i < WaiterReference.SeatedCustomer.Count; i++) {
@@ -86,30 +86,30 @@ public class TavernManager : MonoBehaviour {
         if (CustomerQueue.Count >= maxQueue) {
             return;
         }
-        // prefab is always null here, so a new guest is always spawned.
-        CustomerBehaviour prefab = null;
+        // newCustomer is always null here, so a new guest is always spawned.
+        CustomerBehaviour newCustomer = null;
 
-        if (prefab == null) {
-            prefab = Instantiate(CustomerPrefabs[UnityEngine.Random.Range(0, CustomerPrefabs.Count)],
+        if (newCustomer == null) {
+            newCustomer = Instantiate(CustomerPrefabs[UnityEngine.Random.Range(0, CustomerPrefabs.Count)],
                 EntrancePoints[0], Quaternion.identity).GetComponent<CustomerBehaviour>();
         }
 
-        prefab.EventGotServed += CustomerServed;
-        CustomerQueue.Enqueue(prefab);
-        int _tmpIndexer = 0;
+        newCustomer.EventGotServed += CustomerServed;
+        CustomerQueue.Enqueue(newCustomer);
+        int slot = 0;
         // Every queued guest is re-sent to its slot; only the new arrival walks the entrance path
         // first.
         foreach (CustomerBehaviour customer in CustomerQueue) {
             customer.StopAllCoroutines();
             List<Vector3> wayPoints = new List<Vector3>();
-            if (customer == prefab) {
+            if (customer == newCustomer) {
                 foreach (Vector3 node in EntrancePoints) {
                     wayPoints.Add(node);
                 }
             }
-            wayPoints.Add(Queue[_tmpIndexer]);
+            wayPoints.Add(Queue[slot]);
             customer.MoveTo(wayPoints);
-            _tmpIndexer++;
+            slot++;
         }
     }
 
@@ -195,13 +195,13 @@ public class TavernManager : MonoBehaviour {
             return;
         }
 
-        int _tmpIndexer = 0;
+        int slot = 0;
         foreach (CustomerBehaviour customer in CustomerQueue) {
             customer.StopAllCoroutines();
             customer.MoveTo(new List<Vector3>() {
-                Queue[_tmpIndexer]
+                Queue[slot]
             });
-            _tmpIndexer++;
+            slot++;
         }
     }
 
