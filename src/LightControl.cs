@@ -8,8 +8,8 @@ public class LightControl : MonoBehaviour {
         // A new random intensity from 4 to 5 each frame gives a flicker.
         nRand = UnityEngine.Random.RandomRange(4f, 5f);
         
-         UnityEngine.Light time = transform.GetComponent<Light>();
-         time.intensity = nRand;
+         Light light = transform.GetComponent<Light>();
+         light.intensity = nRand;
 
     }
 }
