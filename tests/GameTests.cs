@@ -5,8 +5,8 @@ using GGJ19.Home.Management;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of the game, through the example's scene and the stand-in's frame loop.</summary>
-public class JobTests : IDisposable {
+/// <summary>One test for each thing the game does, through the example's scene and the stand-in's frame loop.</summary>
+public class GameTests : IDisposable {
     readonly Tavern tavern = Tavern.Load();
 
     public void Dispose() {
